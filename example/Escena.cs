@@ -146,7 +146,7 @@ public class Escena
                 Input.Press(KeyCode.Escape);
                 return true;
             case "send":
-                GameObject.Find("Main Camera").SendMessage(rest);
+                game.gameObject.SendMessage(rest);
                 return rest != "";
         }
         return false;

@@ -205,16 +205,14 @@ namespace UnityEngine
     // The frame loop that Unity runs: the host calls Step for each frame.
     public static class Engine
     {
-        public const float frameTime = 1f / 60f;
-        public static int frame;
-        public static float time => frame * frameTime;
+        const float frameTime = 1f / 60f;
+        static int frame;
+        static float time => frame * frameTime;
         public static readonly List<string> log = new List<string>(); // sounds, addresses opened, prints
         internal static readonly List<GameObject> scene = new List<GameObject>();
         static readonly List<(IEnumerator routine, int frame, float until)> coroutines =
             new List<(IEnumerator, int, float)>();
         static readonly List<Event> events = new List<Event>();
-
-        public static IEnumerable<GameObject> Scene => scene;
 
         public static void Reset()
         {
