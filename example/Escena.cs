@@ -130,7 +130,7 @@ public class Escena
             case "tile":
                 if (!int.TryParse(rest, out int n) || n < 0 || n >= 144)
                     return false;
-                GameObject tile = game.fichas[n].active ? game.fichas[n] : null;
+                GameObject tile = game.fichas[n] != null && game.fichas[n].active ? game.fichas[n] : null;
                 Mouse(EventType.MouseDown, board, tile, "OnMouseDown");
                 Mouse(EventType.MouseUp, board, tile, "OnMouseUp");
                 return true;

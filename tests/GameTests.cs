@@ -123,6 +123,7 @@ public class GameTests : IDisposable
     [Fact]
     public void SelectingFollowsTheRulesOfFreeTilesFacesAndTheMenu()
     {
+        Assert.True(new Escena(prefs, new string[0]).Do("tile 5")); // before the game has made its tiles
         Play();
         Run("click ←");
         int covered = OnTable().First(i => !Tile(i).clicable);
@@ -241,6 +242,8 @@ public class GameTests : IDisposable
         Run("send anterior_file");
         Assert.True(game.trancado);
         Assert.DoesNotContain("cannot be solved", Run("click No"));
+        // three in a stack and one alone: every deal pairs the top with the lone tile, then only one is free
+        Assert.Contains("cannot be solved", PlayFile((0, 5, 10), (1, 5, 10), (2, 5, 10), (0, 9, 20)));
     }
 
     [Fact]
@@ -311,6 +314,9 @@ public class GameTests : IDisposable
         PlayFile((0, 5, 10), (0, 5, 12), (1, 5, 11), (0, 9, 20));
         Assert.Equal(4, game.ntiles);
         Assert.Equal(new[] { 0, 1, 2, 3 }, OnTable());
+        Run("send peo1"); // on the last file: it is laid again
+        Assert.Equal(1, game.current_level);
+        Assert.Equal(4, OnTable().Length);
         Run("send anterior_file");
         Assert.Equal(0, game.current_level);
         Assert.Equal(4, OnTable().Length);

@@ -604,6 +604,7 @@ public class principal : MonoBehaviour
 
     public virtual void shuffle()
     {
+        cuentashuf = 0;
         distribuye();
         if (!trancado && !trancado2)
             if (luz)
@@ -770,7 +771,6 @@ public class principal : MonoBehaviour
                 }
                 array[Convert.ToInt32(arrayList[0])] = 0;
                 array[Convert.ToInt32(arrayList[1])] = 0;
-                cuentashuf = 0;
             }
             else
             {
@@ -1139,13 +1139,13 @@ public class principal : MonoBehaviour
     public virtual IEnumerator siguiente_file()
     {
         current_level++;
+        if (current_level == files.Length)
+            current_level--;
         string text = File.ReadAllText(files[current_level]);
         string[] array = text.Split("\n"[0]);
         s = array[2];
         armado();
         yield return null;
-        if (current_level == files.Length)
-            current_level--;
     }
 
     public virtual void anterior_file()
