@@ -150,8 +150,8 @@ public class principal : MonoBehaviour
         orig_cam = transform.rotation;
         for (int i = 0; i < 42; i++)
         {
-            float a = (float)(i % 7);
-            float b = (float)(1 + i / 7);
+            float a = i % 7;
+            float b = 1 + i / 7;
             mate1[i] = (Material)UnityEngine.Object.Instantiate(mat_base);
             mate2[i] = (Material)UnityEngine.Object.Instantiate(mat_base);
             mate3[i] = (Material)UnityEngine.Object.Instantiate(mat_base);
@@ -210,7 +210,7 @@ public class principal : MonoBehaviour
         metido = true;
         for (int i = 0; i <= 10; i++)
         {
-            mete = (float)i * 0.1f;
+            mete = i * 0.1f;
             yield return null;
         }
     }
@@ -236,7 +236,7 @@ public class principal : MonoBehaviour
     {
         for (int i = 0; i <= 10; i++)
         {
-            meteo = (float)i * 0.1f;
+            meteo = i * 0.1f;
             yield return null;
         }
     }
@@ -672,8 +672,7 @@ public class principal : MonoBehaviour
                     hints[1] = fichas[Convert.ToInt32(tocarray[num])];
                     break;
                 }
-                int num2 = num;
-                num = num2 + 1;
+                num++;
             }
         }
         if (!flag2 && ntiles > 0)
@@ -853,8 +852,8 @@ public class principal : MonoBehaviour
             Vector3 pos1 = hints[1].transform.position;
             for (int m = 0; m <= 10; m++)
             {
-                hints[0].transform.localScale = (1f + 0.3f * (float)m / 10f) * sc;
-                hints[1].transform.localScale = (1f + 0.3f * (float)m / 10f) * sc;
+                hints[0].transform.localScale = (1f + 0.3f * m / 10f) * sc;
+                hints[1].transform.localScale = (1f + 0.3f * m / 10f) * sc;
                 hints[0].transform.position = pos0 + m * 2 * hints[0].transform.up / 10f;
                 hints[1].transform.position = pos1 + m * 2 * hints[1].transform.up / 10f;
                 yield return null;
@@ -862,8 +861,8 @@ public class principal : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
             for (int n = 10; n >= 0; n--)
             {
-                hints[0].transform.localScale = (1f + 0.3f * (float)n / 10f) * sc;
-                hints[1].transform.localScale = (1f + 0.3f * (float)n / 10f) * sc;
+                hints[0].transform.localScale = (1f + 0.3f * n / 10f) * sc;
+                hints[1].transform.localScale = (1f + 0.3f * n / 10f) * sc;
                 hints[0].transform.position = pos0 + n * 2 * hints[0].transform.up / 10f;
                 hints[1].transform.position = pos1 + n * 2 * hints[1].transform.up / 10f;
                 yield return null;
@@ -993,7 +992,6 @@ public class principal : MonoBehaviour
         {
             if (trancado)
             {
-                GUI.skin.button.fontSize = GUI.skin.button.fontSize;
                 GUI.skin.label.fontSize = (int)(GUI.skin.button.fontSize * 0.95f);
                 windowRect = new Rect(ancho / 2f - 3f * dim_boton / 2f, alto / 2f - 1.1f * dim_boton / 2f,
                     3f * dim_boton, 1.1f * dim_boton);
@@ -1001,7 +999,6 @@ public class principal : MonoBehaviour
             }
             if (trancado2)
             {
-                GUI.skin.button.fontSize = GUI.skin.button.fontSize;
                 GUI.skin.label.fontSize = (int)(GUI.skin.button.fontSize * 0.95f);
                 windowRect = new Rect(ancho / 2f - 3f * dim_boton / 2f, alto / 2f - 1.1f * dim_boton / 2f,
                     3f * dim_boton, 1.1f * dim_boton);
@@ -1009,7 +1006,6 @@ public class principal : MonoBehaviour
             }
             if (elrate)
             {
-                GUI.skin.button.fontSize = GUI.skin.button.fontSize;
                 GUI.skin.label.fontSize = (int)(GUI.skin.button.fontSize * 0.95f);
                 windowRect = new Rect(ancho / 2f - 3f * dim_boton / 2f, alto / 2f - 1.1f * dim_boton / 2f,
                     3f * dim_boton, 1.1f * dim_boton);
@@ -1142,7 +1138,7 @@ public class principal : MonoBehaviour
         if (current_level == files.Length)
             current_level--;
         string text = File.ReadAllText(files[current_level]);
-        string[] array = text.Split("\n"[0]);
+        string[] array = text.Split('\n');
         s = array[2];
         armado();
         yield return null;
@@ -1154,7 +1150,7 @@ public class principal : MonoBehaviour
         if (current_level < 0)
             current_level = 0;
         string text = File.ReadAllText(files[current_level]);
-        string[] array = text.Split("\n"[0]);
+        string[] array = text.Split('\n');
         s = array[2];
         armado();
     }
