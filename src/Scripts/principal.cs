@@ -489,32 +489,32 @@ public class principal : MonoBehaviour
                         vector = new Vector3(23f, 0.56f, -18f) + new Vector3(-n * 1.5f, l * 1.1f, m * 2);
                         fichas[j].transform.position = vector;
                         fichas[j].transform.parent = juego.transform;
-                        if (!(vector.x > bl))
+                        if (vector.x <= bl)
                         {
                             bl = vector.x;
                             extremos_fichas[0] = fichas[j];
-                            if (!(fichas[j].transform.position.y <= num))
+                            if (fichas[j].transform.position.y > num)
                                 num = fichas[j].transform.position.y;
                         }
-                        if (!(vector.x < br))
+                        if (vector.x >= br)
                         {
                             br = vector.x;
                             extremos_fichas[1] = fichas[j];
-                            if (!(fichas[j].transform.position.y <= num))
+                            if (fichas[j].transform.position.y > num)
                                 num = fichas[j].transform.position.y;
                         }
-                        if (!(vector.z > bb))
+                        if (vector.z <= bb)
                         {
                             bb = vector.z;
                             extremos_fichas[2] = fichas[j];
-                            if (!(fichas[j].transform.position.y <= num))
+                            if (fichas[j].transform.position.y > num)
                                 num = fichas[j].transform.position.y;
                         }
-                        if (!(vector.z < bt))
+                        if (vector.z >= bt)
                         {
                             bt = vector.z;
                             extremos_fichas[3] = fichas[j];
-                            if (!(fichas[j].transform.position.y <= num))
+                            if (fichas[j].transform.position.y > num)
                                 num = fichas[j].transform.position.y;
                         }
                         j++;
@@ -563,9 +563,9 @@ public class principal : MonoBehaviour
         }
         float num9 = Screen.width / (1f * Screen.height);
         float num10 = num9;
-        if (!(num9 >= 1.55f))
+        if (num9 < 1.55f)
             num10 = num9 + 0.1f;
-        if (!(num9 <= 1.7f))
+        if (num9 > 1.7f)
             num10 = num9 - 0.2f;
         if (current_level == 490)
             num10 -= 0.1f;
