@@ -150,14 +150,14 @@ public class principal : MonoBehaviour
         orig_cam = transform.rotation;
         for (int i = 0; i < 42; i++)
         {
-            float a = i % 7;
-            float b = 1 + i / 7;
+            float column = i % 7;
+            float row = 1 + i / 7;
             mate1[i] = (Material)UnityEngine.Object.Instantiate(mat_base);
             mate2[i] = (Material)UnityEngine.Object.Instantiate(mat_base);
             mate3[i] = (Material)UnityEngine.Object.Instantiate(mat_base);
-            mate1[i].mainTextureOffset = new Vector2(a / 7f, 1f - b / 6f);
-            mate2[i].mainTextureOffset = new Vector2(a / 7f, 1f - b / 6f);
-            mate3[i].mainTextureOffset = new Vector2(a / 7f, 1f - b / 6f);
+            mate1[i].mainTextureOffset = new Vector2(column / 7f, 1f - row / 6f);
+            mate2[i].mainTextureOffset = new Vector2(column / 7f, 1f - row / 6f);
+            mate3[i].mainTextureOffset = new Vector2(column / 7f, 1f - row / 6f);
             mate2[i].color = new Vector4(0.6f, 0.6f, 0.6f, 1f);
             mate3[i].color = new Vector4(1f, 1f, 0.4f, 1f);
         }
@@ -256,9 +256,9 @@ public class principal : MonoBehaviour
             {
                 int index = UnityEngine.Random.Range(0, 76);
                 int index2 = UnityEngine.Random.Range(0, 76);
-                int num = tiles[index];
+                int temp = tiles[index];
                 tiles[index] = tiles[index2];
-                tiles[index2] = num;
+                tiles[index2] = temp;
             }
             shuffle();
         }
@@ -474,10 +474,10 @@ public class principal : MonoBehaviour
         juego.transform.position = Vector3.zero;
         for (int i = 0; i < 3400; i++)
             f[i] = 0;
-        Vector3 vector = new Vector3();
+        Vector3 position = new Vector3();
         int j = 0;
         int k = 0;
-        float num = 0f;
+        float top = 0f;
         for (int l = 0; l < 5; l++)
         {
             for (int m = 0; m < 20; m++)
@@ -486,36 +486,36 @@ public class principal : MonoBehaviour
                 {
                     if (s.Substring(k,1) == "1")
                     {
-                        vector = new Vector3(23f, 0.56f, -18f) + new Vector3(-n * 1.5f, l * 1.1f, m * 2);
-                        fichas[j].transform.position = vector;
+                        position = new Vector3(23f, 0.56f, -18f) + new Vector3(-n * 1.5f, l * 1.1f, m * 2);
+                        fichas[j].transform.position = position;
                         fichas[j].transform.parent = juego.transform;
-                        if (vector.x <= bl)
+                        if (position.x <= bl)
                         {
-                            bl = vector.x;
+                            bl = position.x;
                             extremos_fichas[0] = fichas[j];
-                            if (fichas[j].transform.position.y > num)
-                                num = fichas[j].transform.position.y;
+                            if (fichas[j].transform.position.y > top)
+                                top = fichas[j].transform.position.y;
                         }
-                        if (vector.x >= br)
+                        if (position.x >= br)
                         {
-                            br = vector.x;
+                            br = position.x;
                             extremos_fichas[1] = fichas[j];
-                            if (fichas[j].transform.position.y > num)
-                                num = fichas[j].transform.position.y;
+                            if (fichas[j].transform.position.y > top)
+                                top = fichas[j].transform.position.y;
                         }
-                        if (vector.z <= bb)
+                        if (position.z <= bb)
                         {
-                            bb = vector.z;
+                            bb = position.z;
                             extremos_fichas[2] = fichas[j];
-                            if (fichas[j].transform.position.y > num)
-                                num = fichas[j].transform.position.y;
+                            if (fichas[j].transform.position.y > top)
+                                top = fichas[j].transform.position.y;
                         }
-                        if (vector.z >= bt)
+                        if (position.z >= bt)
                         {
-                            bt = vector.z;
+                            bt = position.z;
                             extremos_fichas[3] = fichas[j];
-                            if (fichas[j].transform.position.y > num)
-                                num = fichas[j].transform.position.y;
+                            if (fichas[j].transform.position.y > top)
+                                top = fichas[j].transform.position.y;
                         }
                         j++;
                         f[k] = j;
@@ -525,12 +525,12 @@ public class principal : MonoBehaviour
                 }
             }
         }
-        for (int num2 = 0; num2 < 144; num2++)
-            fichas[num2].active = true;
-        for (int num3 = j; num3 < 144; num3++)
+        for (int i = 0; i < 144; i++)
+            fichas[i].active = true;
+        for (int i = j; i < 144; i++)
         {
-            fichas[num3].active = false;
-            fichas[num3].transform.parent = null;
+            fichas[i].active = false;
+            fichas[i].transform.parent = null;
         }
         ntiles = j;
         if (j % 2 == 1)
@@ -540,43 +540,43 @@ public class principal : MonoBehaviour
         }
         else
             texto = "dale";
-        int num4 = 0;
-        for (int num5 = 1; num5 < 35; num5++)
+        int next = 0;
+        for (int face = 1; face < 35; face++)
         {
-            tiles[num4] = num5;
-            num4++;
-            tiles[num4] = num5;
-            num4++;
+            tiles[next] = face;
+            next++;
+            tiles[next] = face;
+            next++;
         }
-        for (int num6 = 35; num6 < 43; num6++)
+        for (int face = 35; face < 43; face++)
         {
-            tiles[num4] = num6;
-            num4++;
+            tiles[next] = face;
+            next++;
         }
-        for (int num7 = 0; num7 < 1000; num7++)
+        for (int i = 0; i < 1000; i++)
         {
             int index = UnityEngine.Random.Range(0, 76);
             int index2 = UnityEngine.Random.Range(0, 76);
-            int num8 = tiles[index];
+            int temp = tiles[index];
             tiles[index] = tiles[index2];
-            tiles[index2] = num8;
+            tiles[index2] = temp;
         }
-        float num9 = Screen.width / (1f * Screen.height);
-        float num10 = num9;
-        if (num9 < 1.55f)
-            num10 = num9 + 0.1f;
-        if (num9 > 1.7f)
-            num10 = num9 - 0.2f;
+        float aspect = Screen.width / (1f * Screen.height);
+        float scale = aspect;
+        if (aspect < 1.55f)
+            scale = aspect + 0.1f;
+        if (aspect > 1.7f)
+            scale = aspect - 0.2f;
         if (current_level == 490)
-            num10 -= 0.1f;
+            scale -= 0.1f;
         if (current_level == 0 || current_level == 563 || current_level == 561 || current_level == 6)
-            num10 += 0.3f;
+            scale += 0.3f;
         if (current_level == 562)
-            num10 += 0.1f;
+            scale += 0.1f;
         transform.eulerAngles = camrota;
         trapo.position = new Vector3((br + bl) / 2f,
-            34f / num10 + (1.3f * num + 0.12f * (br - bl) + 0.42f * (bt - bb)) / num10,
-            9f / num10 + (((bt + bb) / 2f + 0.25f * (bt - bb) + 0.2f * num) / num10));
+            34f / scale + (1.3f * top + 0.12f * (br - bl) + 0.42f * (bt - bb)) / scale,
+            9f / scale + (((bt + bb) / 2f + 0.25f * (bt - bb) + 0.2f * top) / scale));
         centro = trapo.position + 30f * trapo.forward;
         if (!animated)
             transform.position = trapo.position;
@@ -658,24 +658,24 @@ public class principal : MonoBehaviour
             ((mitile) fichas[k].GetComponent(typeof(mitile))).clicable = false;
         for (int l = 0; l < tocarray.Count; l++)
             ((mitile) fichas[Convert.ToInt32(tocarray[l])].GetComponent(typeof(mitile))).clicable = true;
-        bool flag2 = false;
+        bool pairFound = false;
         for (int m = 0; m < tocarray.Count - 1; m++)
         {
-            int num = m + 1;
-            while (num < tocarray.Count)
+            int n = m + 1;
+            while (n < tocarray.Count)
             {
                 if (((mitile) fichas[Convert.ToInt32(tocarray[m])].GetComponent(typeof(mitile))).num ==
-                    ((mitile) fichas[Convert.ToInt32(tocarray[num])].GetComponent(typeof(mitile))).num)
+                    ((mitile) fichas[Convert.ToInt32(tocarray[n])].GetComponent(typeof(mitile))).num)
                 {
-                    flag2 = true;
+                    pairFound = true;
                     hints[0] = fichas[Convert.ToInt32(tocarray[m])];
-                    hints[1] = fichas[Convert.ToInt32(tocarray[num])];
+                    hints[1] = fichas[Convert.ToInt32(tocarray[n])];
                     break;
                 }
-                num++;
+                n++;
             }
         }
-        if (!flag2 && ntiles > 0)
+        if (!pairFound && ntiles > 0)
             trancado2 = true;
     }
 
@@ -733,14 +733,14 @@ public class principal : MonoBehaviour
                 }
             if (arrayList.Count > 1)
             {
-                int num = 0;
+                int index = 0;
                 for (int m = 0; m < arrayList.Count; m++)
                 {
-                    int num2 = UnityEngine.Random.Range(0, arrayList.Count);
-                    object obj = arrayList[num2];
-                    arrayList[num2] = arrayList[num];
-                    arrayList[num] = obj;
-                    num++;
+                    int pick = UnityEngine.Random.Range(0, arrayList.Count);
+                    object temp = arrayList[pick];
+                    arrayList[pick] = arrayList[index];
+                    arrayList[index] = temp;
+                    index++;
                 }
                 ((mitile) fichas[array[Convert.ToInt32(arrayList[0])] - 1].GetComponent(typeof(mitile))).num =
                     tiles[j];
