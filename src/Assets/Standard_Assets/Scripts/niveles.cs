@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Represents a level in the game.
+/// Holds the game's layouts: Main fills nivel with one string of 3400 cells (5 floors of 20 rows of 34) a layout.
 /// </summary>
 public partial class niveles : MonoBehaviour
 {
