@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Holds the game's layouts: Main fills nivel with one string of 3400 cells (5 floors of 20 rows of 34) a layout.
+/// Holds the game's layouts: Main fills nivel with them, each a string of 3400 cells (5 floors of 20 rows of 34).
 /// </summary>
 public partial class niveles : MonoBehaviour
 {
